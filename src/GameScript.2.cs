@@ -327,6 +327,20 @@ public partial class GameScript : MonoBehaviour {
     }
     void tutorialUpdate() {
     }
+    void removeAllShips() {
+        foreach (GameUnit unit in GameUnit.mList) {
+            if (((GameShip)unit).mCtrl.unitType == "ship") {
+                Destroy(unit.gameObject);
+            }
+        }
+    }
+    void reloadLevel() {
+        Application.LoadLevel(Application.loadedLevelName);
+    }
+    void clampCamPos() {
+        Vector3 pos = this.mainCam.transform.position;
+        this.mainCam.transform.position = new Vector3(Mathf.Clamp(pos.x, xMin, xMax), pos.y, Mathf.Clamp(pos.z, zMin, zMax));
+    }
     /// <summary>
     /// Sounds further than 20 units from the camera fade linearly to silence at 120. At distance 70
     /// the factor is (100 - 50) / 100 = 0.5, so the volume is halved. Clips that end up at zero

@@ -179,6 +179,16 @@ public partial class GameScript : MonoBehaviour {
 
 
 
+	public void showNotification(string text) {
+		notificationLabel.text = text;
+		timeUntilHideNotifitcationLabel = 2f;
+	}
+
+	void addSpawnShipFX(Vector3 pos, ShipController ship) {
+		Instantiate(SpawnShipFX, pos, Quaternion.identity);
+		PlayClipAtPoint(audioSpawnShip, pos);
+	}
+
 	private bool canSpawnAtPosPvA(Vector3 pos) {
 		// Only the first unit within 6 units in list order decides. An own unit is removed and
 		// refunds 50, which allows the spawn. An enemy unit forbids the spawn.
@@ -847,6 +857,12 @@ public partial class GameScript : MonoBehaviour {
 		Vector3 pos = new Vector3(spawnX , 0.26f, 33);
 		spawnMarker.position = pos;
 
+	}
+
+	public void addLaunchIndicator2(float spawnX) {
+		//show which side the enemy's ship was launched from
+		Transform spawnMarker = (Transform)Instantiate(LaunchIndicator2);
+		spawnMarker.position = new Vector3(spawnX , 0.26f, 33);
 	}
 	
 }

@@ -27,6 +27,8 @@ public partial class GameScript : MonoBehaviour
 	
 	public static WhichGame whichGame;
 
+	public enum WhichGame { Showdown, WarShowdown, SpaceEmpire, PvA, SvsZ }
+
     public String flurryId;
 
     public static BackButtonAction backButtonAction;
@@ -179,7 +181,7 @@ public partial class GameScript : MonoBehaviour
 
     int levelNum = 0;
 
-    int tutorialStep = 0;
+    public int tutorialStep = 0;
     public UILabel hintLabelInGame;
     public Transform tutorialBackdrop;
     public Transform tutorialBackdrop2;
@@ -421,9 +423,9 @@ public partial class GameScript : MonoBehaviour
         // Runs from the confirm dialog through Invoke, so unitBeingUnlocked must still hold the id
         // stored by unlockUnit.
         PlayerPrefs.SetInt("unlockPoints", PlayerPrefs.GetInt("unlockPoints", 0) - unitUnlockCosts[unitBeingUnlocked]);
-        unitUnlocked[unitBeingUnlocked] = false;
-        // The saved pref is what initUnitButtons reads back, so the in-memory flag set just above
-        // is overwritten on the next line.
+        unitUnlocked[unitBeingUnlocked] = true;
+        // The saved pref is what initUnitButtons reads back; the flag above holds the unlock for
+        // this level when it has no unit buttons.
         PlayerPrefs.SetInt("unitUnlocked" + unitBeingUnlocked, 1);
         initUnitButtons();
     }
@@ -475,6 +477,12 @@ public partial class GameScript : MonoBehaviour
         }
     }
 
+    public void setActiveUnit(string unitType, int unitLevel)
+    {
+        activeUnitType = unitType;
+        activeUnitLevel = unitLevel;
+    }
+
     public void showHideUnitButtons()
     {
         if (unitButtonsPanel.activeSelf)
@@ -511,8 +519,8 @@ public partial class GameScript : MonoBehaviour
             return;
         }
 
-        // Strict less-than: with energy exactly equal to the cost the icon stays dark.
-        if (cost < energy[0])
+        // The icon is lit whenever energy covers the cost.
+        if (cost <= energy[0])
         {
             resourceUpgradeIcon.color = new Color(1f, 1f, 1f, 1f);
         }
@@ -651,6 +659,17 @@ public partial class GameScript : MonoBehaviour
         }
     }
 
+	public void hintButtonPressed() {
+		panelHint.gameObject.SetActive(false);
+		Time.timeScale = timeScaleBeforeHint;
+	}
+
+	void updateHintLabelSize() {
+		if (Screen.width < 600) {
+			hintLabel.transform.localScale = new Vector3(17, 17, 1);
+		}
+	}
+
 	/// <summary>
 	/// Pauses the game and swaps the single OK button for the yes/no pair on the shared hint panel.
 	/// </summary>
@@ -680,6 +699,12 @@ public partial class GameScript : MonoBehaviour
 		unpause();
 	}
 	
+	public void unpause() {
+		panelPause.gameObject.SetActive(false);
+		Time.timeScale = 1;
+		timeSincePause = 0;
+	}
+
 	public void confirmDialogNo() {
 		hintButton.gameObject.SetActive(true);
 		confirmButton1.gameObject.SetActive(false);
@@ -711,6 +736,16 @@ public partial class GameScript : MonoBehaviour
         // it.
         themeParents[(int)levelTheme].gameObject.SetActive(true);
         BroadcastToAll("setLevelThemeMsg", levelTheme);
+	}
+
+	public void BroadcastToAll(string message, object value) {
+		foreach (GameObject go in FindObjectsOfType(typeof(GameObject))) {
+			go.SendMessage(message, value, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+
+	public void playSoundBuildingUpgrade(Vector3 pos) {
+		PlayClipAtPoint(audioBuildingUpgrade, pos);
 	}
 
     public void unitTapped(ShipController unit)
@@ -836,7 +871,7 @@ public partial class GameScript : MonoBehaviour
                 }
 
                 // Resetting the start point ends the drag, so the same box is not applied twice.
-                dragStartPos = dragEndPos;
+                dragStartPos2d = dragEndPos2d;
 
                 if (selectLine != null)
                 {
@@ -978,6 +1013,86 @@ public partial class GameScript : MonoBehaviour
 
     void Awake()
     {
-		
+		s_Game = this;
+    }
+
+    void Start()
+    {
+        mainCam = Camera.main.gameObject;
+        energyRate = new float[maxTeams];
+        if (energy.Length == 0)
+        {
+            energy = new float[maxTeams];
+        }
+        levelPrefix = Application.loadedLevelName.TrimEnd("0123456789".ToCharArray());
+        setActiveUnit(whichGame == WhichGame.PvA ? "pirate1" : "infantry", 1);
+        initUnitButtons();
+        setLevelTheme(levelTheme);
+        if (whichGame == WhichGame.PvA)
+        {
+            placeTownsPvA();
+        }
+        if (GameObject.Find("Tut1"))
+        {
+            nextTutorialStep();
+        }
+    }
+
+    void Update()
+    {
+        // Taps and pause changes are timed in real time: the settings panel is tapped while paused.
+        timeSinceTap += Time.unscaledDeltaTime;
+        timeSincePause += Time.unscaledDeltaTime;
+        levelTime += Time.deltaTime;
+        timeSinceSpawn1 += Time.deltaTime;
+        timeSinceSpawn2 += Time.deltaTime;
+        AIBlockedLastTime += Time.deltaTime;
+
+        if (tutorialStep > 0)
+        {
+            timeUntilNextTutorialStep -= Time.deltaTime;
+            if (timeUntilNextTutorialStep <= 0)
+            {
+                nextTutorialStep();
+            }
+        }
+        else
+        {
+            // The tutorial zeroes both teams' energy and grants it step by step, so there is no
+            // income and no AI until it ends.
+            updateEnergyGenRates();
+            for (int i = 0; i < maxTeams; i++)
+            {
+                energy[i] += energyRate[i] * Time.deltaTime;
+            }
+            resourceLabel.text = (int)energy[0] + " +" + energyRate[0].ToString("0.#") + "/s";
+            resourceLabel2.text = (int)energy[1] + " +" + energyRate[1].ToString("0.#") + "/s";
+            if (levelTime - lastAITime >= 1)
+            {
+                lastAITime = levelTime;
+                runAI();
+            }
+        }
+        updateResourceUpgradeButton();
+
+        if (groundIndicatorTimeout > 0)
+        {
+            groundIndicatorTimeout -= Time.deltaTime;
+            if (groundIndicatorTimeout <= 0)
+            {
+                groundIndicator.gameObject.SetActive(false);
+            }
+        }
+        timeUntilHideNotifitcationLabel -= Time.deltaTime;
+        if (timeUntilHideNotifitcationLabel <= 0)
+        {
+            notificationLabel.text = String.Empty;
+            timeUntilHideNotifitcationLabel = 1000000000f;
+        }
+        if (useMouseInput && whichGame == WhichGame.WarShowdown && Input.GetMouseButtonUp(1))
+        {
+            selectUnitsBox();
+            dragStarted = false;
+        }
     }
 }
