@@ -209,7 +209,7 @@ public class Host
         gs.newUi = Obj("NewUi", ui).transform;
         foreach (string piece in new[] { "pirate1", "pirate2", "town", "rock", "attack" })
         {
-            Obj("Button " + piece, ui).AddComponent<UpgradeButton>().unitType = piece;
+            Obj("Button_" + piece, ui).AddComponent<UpgradeButton>().unitType = piece;
         }
         if (level == "tutorial")
         {
