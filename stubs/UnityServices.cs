@@ -4,6 +4,7 @@
 // example/; the browser and the speaker are a printed line each.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -176,7 +177,7 @@ namespace UnityEngine
     {
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1)
         {
-            Console.WriteLine("Sound " + clip.name + " at " + position + " volume " + volume.ToString("0.00"));
+            Console.WriteLine("Sound " + clip.name + " at " + position + " volume " + volume.ToString("0.00", CultureInfo.InvariantCulture));
         }
     }
 
