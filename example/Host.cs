@@ -245,6 +245,7 @@ public class Host
         if (game == "PvA")
         {
             GamePvA pva = gameObject.AddComponent<GamePvA>();
+            pva.level = int.TryParse(level.TrimStart("abcdefghijklmnopqrstuvwxyz".ToCharArray()), out int number) ? number : 1;
             pva.initialGoldGen = 2;
             pva.alienInitialGoldRate = 10;
             pva.alienGoldRateTimeFactor = 0.5f;

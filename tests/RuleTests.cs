@@ -173,9 +173,7 @@ public class RuleTests
     [InlineData(20, 7)]
     public void PvATowns_OnEvenLevelsLeaveOutSlotsPastLevel0_TwoPastLevel15_OnTheFiveUnitGrid(int level, int towns)
     {
-        using Play p = new Play("PvA", "pva" + level);
-        GamePvA.s_GamePvA.level = level;
-        p.Run("wait 0.1");
+        using Play p = new Play("PvA", "pva" + level, "wait 0.1");
         GameShip[] placed = p.Units(1, "building");
         Assert.Equal(towns, placed.Length);
         Assert.All(placed, t => Assert.Equal(0, t.transform.position.z % 5));
