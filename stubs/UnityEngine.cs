@@ -2,7 +2,6 @@
 // A plain replacement written from its callers in src/ and example/; it draws nothing. Engine is
 // the host's hook: it marks prefabs, steps a frame and unloads a level.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -75,10 +74,6 @@ namespace UnityEngine
         internal Object Copy() { return (Object)MemberwiseClone(); }
 
         internal virtual void DestroyNow() { destroyed = true; }
-
-        public override bool Equals(object other) { return base.Equals(other); }
-
-        public override int GetHashCode() { return base.GetHashCode(); }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -318,7 +313,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal List<Transform> children = new List<Transform>();
         Transform parentValue;
@@ -353,8 +348,6 @@ namespace UnityEngine
         }
 
         public Transform root { get { return parentValue == null ? this : parentValue.root; } }
-
-        public IEnumerator GetEnumerator() { return children.GetEnumerator(); }
     }
 
     public class Behaviour : Component
