@@ -18,6 +18,7 @@ public class Host
     public static void Main(string[] args)
     {
         Host host = new Host(args[0], args.Length > 1 ? args[1] : "wsd1");
+        host.Frame();
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -82,6 +83,7 @@ public class Host
         if (Application.levelToLoad != null)
         {
             Load(Application.levelToLoad);
+            Frame();
         }
     }
 
@@ -165,7 +167,7 @@ public class Host
         gs.privacyUrl = "https://example.com/privacy";
         gs.AIScaleFactor = 1;
         gs.AIBlockedLastTime = 1000;
-        gs.energy = new float[] { 200, 0 };
+        gs.energy = game == "SpaceEmpire" ? new float[] { 700, 700 } : new float[] { 200, 0 };
         gs.audioSpawnShip = new AudioClip { name = "spawnShip" };
         gs.audioBuildingUpgrade = new AudioClip { name = "buildingUpgrade" };
 

@@ -765,7 +765,7 @@ public partial class GameScript : MonoBehaviour {
 			addLaunchIndicator2(pos.x);
 		} else if (whichGame == WhichGame.WarShowdown) {
 			if (energy[1] >= unitCosts[0]) {
-				timeSinceSpawn1 = 0;
+				timeSinceSpawn2 = 0;
 				Transform unitPrefab;
 				int enemyLevel = 1;
 				float rand = Random.Range(0,1f);

@@ -34,12 +34,11 @@ public class JobTests
     public void Job01_RecruitInSpaceEmpire_BuysASmallShipFor100AndABigOneFor500()
     {
         using Play p = new Play("SpaceEmpire", "se1", "wait 1", "tap 400 250");
-        Assert.Equal("ShipPrefab1(Clone)", p.Units(1).Single().gameObject.name);
-        Assert.Equal("-100", p.Game.notificationLabel.text);
-        p.Game.energy[0] = 600;
+        Assert.Equal("ShipPrefabBig1(Clone)", p.Units(1).Single().gameObject.name);
+        Assert.Equal("-500", p.Game.notificationLabel.text);
         p.Run("wait 0.3", "tap 400 250");
-        Assert.Equal("ShipPrefabBig1(Clone)", p.Units(1).Last().gameObject.name);
-        Assert.InRange(p.Game.energy[0], 100, 103);
+        Assert.Equal("ShipPrefab1(Clone)", p.Units(1).Last().gameObject.name);
+        Assert.Equal(100, p.Game.energy[0]);
     }
 
     [Fact]

@@ -136,6 +136,16 @@ public class RuleTests
     }
 
     [Fact]
+    public void EnemyAIInSpaceEmpire_LaunchesABigShipWhileItHas600_ThenSmallOnes()
+    {
+        // A seed under which no 5 % roll upgrades the enemy base first.
+        Random.seed = 1;
+        using Play p = new Play("SpaceEmpire", "se1", "wait 5");
+        Assert.Equal(new[] { "EnemyPrefabBig1(Clone)", "EnemyPrefab1(Clone)" }, p.Units(2).Select(u => u.gameObject.name));
+        Assert.Equal(100, p.Game.energy[1]);
+    }
+
+    [Fact]
     public void PlacingInPvA_SellsAnOwnPieceWithin6For50_AndAnEnemyWithin6Blocks()
     {
         using Play p = new Play("PvA", "pva1", "wait 0.2");
@@ -180,7 +190,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void Taps_AreDroppedWithin01sOfATapOrAPauseChange_WhilePaused_AndAtTheEndOfADrag()
+    public void Taps_AreDroppedWithin01sOfATapOrAPauseChange_WhilePaused_AndAtTheEndOfADrag_NotAfterAnEnemyRecruit()
     {
         using Play p = new Play("WarShowdown", "wsd1", "wait 0.5");
         p.Game.energy[0] = 10000;
@@ -196,6 +206,11 @@ public class RuleTests
         Assert.Empty(p.Units(1));
         p.Run("tap 400 250");
         Assert.Single(p.Units(1));
+        p.Run("wait 0.3");
+        p.Game.energy[1] = 100;
+        p.Call("spawnShip2", 0f, 70f);
+        p.Run("tap 300 250");
+        Assert.Equal(2, p.Units(1).Length);
     }
 
     [Fact]
