@@ -464,17 +464,6 @@ public partial class GameScript : MonoBehaviour {
         foreach (GameUnit unit in GameUnit.mList) {
             GameShip ship = (GameShip)unit;
             if (ship.team != 2) {
-                // result is still zMax here, so this only counts units more than 10 past zMax.
-                if (ship.transform.position.z>result+10) {
-                    count++;
-                    if (targetBehindFronLineAI == null) {
-                        targetBehindFronLineAI = ship;
-                    }
-                    if (ship.mCtrl.unitType == "building") {
-                        count++;
-                        targetBehindFronLineAI = ship;
-                    }
-                }
                 // The target search runs only at difficulty 3 and above. It reads the
                 // newDifficulty preference, which defaults to 3.
                 if (PlayerPrefs.GetInt("newDifficulty", 3) > 2)
@@ -547,6 +536,22 @@ public partial class GameScript : MonoBehaviour {
                             }
                         }
                         
+                    }
+                }
+            }
+        }
+        // Player units more than 10 past the spawn line just found count as behind it.
+        foreach (GameUnit unit in GameUnit.mList) {
+            GameShip ship = (GameShip)unit;
+            if (ship.team != 2) {
+                if (ship.transform.position.z>result+10) {
+                    count++;
+                    if (targetBehindFronLineAI == null) {
+                        targetBehindFronLineAI = ship;
+                    }
+                    if (ship.mCtrl.unitType == "building") {
+                        count++;
+                        targetBehindFronLineAI = ship;
                     }
                 }
             }

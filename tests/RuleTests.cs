@@ -48,6 +48,11 @@ public class RuleTests
         Play.Place(wsd.Game.ShipPrefab1, 0, 60, 1);
         wsd.Call("findSpawnZForAIWarSD", (object)null);
         Assert.Same(gun.mCtrl, wsd.Get<ShipController>("aiTarget"));
+        GameShip deep = Play.Place(wsd.Game.ShipPrefab1, 0, 79.5f, 1);
+        Assert.Equal(69, (float)wsd.Call("findSpawnZForAIWarSD", (object)null));
+        Assert.Same(deep, wsd.Get<GameShip>("targetBehindFronLineAI"));
+        Play.Place(wsd.Game.ShipPrefab1, 5, 79.5f, 1);
+        Assert.Equal(70, (float)wsd.Call("findSpawnZForAIWarSD", (object)null));
     }
 
     [Theory]
