@@ -482,7 +482,7 @@ public partial class GameScript : MonoBehaviour {
 			for (int i = 0; i < 3 * 3; i++) {
 				x = roundToMultiple(-20 + i * 5, 5);
 				z = 0;
-				Transform town = (Transform)Instantiate(GamePvA.s_GamePvA.town , new Vector3(x,0,z) , Quaternion.identity);
+				Instantiate(GamePvA.s_GamePvA.town , new Vector3(x,0,z) , Quaternion.identity);
 			}
 		} else {
 			// Seeding with the level makes each even level lay out the same every time. The reseed
@@ -523,7 +523,7 @@ public partial class GameScript : MonoBehaviour {
 					
 				}
 				z = roundToMultiple(z,5);
-				Transform town = (Transform)Instantiate(GamePvA.s_GamePvA.town, new Vector3(x,0,z) , Quaternion.identity);
+				Instantiate(GamePvA.s_GamePvA.town, new Vector3(x,0,z) , Quaternion.identity);
 			}
 		}
 
@@ -854,8 +854,7 @@ public partial class GameScript : MonoBehaviour {
 		Transform spawnMarker = (Transform)Instantiate(LaunchIndicator);
 		
 		// Only x varies, and the marker always sits at z 33.
-		Vector3 pos = new Vector3(spawnX , 0.26f, 33);
-		spawnMarker.position = pos;
+		spawnMarker.position = new Vector3(spawnX , 0.26f, 33);
 
 	}
 

@@ -349,7 +349,7 @@ public partial class GameScript : MonoBehaviour {
     public void PlayClipAtPoint(AudioClip ac, Vector3 pos, float vol = 1.0f, bool force = true){
         if (!isMuted) {
             if (this.mainCam != null) {
-                float dist = (float)Vector3.Distance(pos, this.mainCam.transform.position);
+                float dist = Vector3.Distance(pos, this.mainCam.transform.position);
                 if (dist > 20) {
                     float distFallOff = (100-(dist-20))/100.0f;
                     distFallOff = Mathf.Clamp01(distFallOff);
@@ -791,8 +791,8 @@ public partial class GameScript : MonoBehaviour {
             if (unit.health.x <= 0) {
                 continue;
             }
-            if (unit is GameShip && ((GameShip)unit).mCtrl != null && ((GameShip)unit).mCtrl.unitType != null && ((GameShip)unit).mCtrl.unitType == "ship") {
-                if (((GameShip)unit).team != team) continue;
+            if (unit is GameShip ship && ship.mCtrl != null && ship.mCtrl.unitType == "ship") {
+                if (ship.team != team) continue;
                 numShips++;
             }
         }
@@ -813,26 +813,25 @@ public partial class GameScript : MonoBehaviour {
                 GameShip ship = (GameShip)unit;
                 if (ship.energyGenRate > 0 && !ship.beingCaptured && ship.mCtrl != null && ship.team > 0) {
                     if (ship.mCtrl.goldBuffed) {
-                        energyRate[ship.team-1] += (float)ship.energyGenRate* 1.5f * GamePvA.s_GamePvA.townGenRate;
+                        energyRate[ship.team-1] += ship.energyGenRate* 1.5f * GamePvA.s_GamePvA.townGenRate;
                     }else{
-                        energyRate[ship.team-1] += (float)ship.energyGenRate * GamePvA.s_GamePvA.townGenRate;
+                        energyRate[ship.team-1] += ship.energyGenRate * GamePvA.s_GamePvA.townGenRate;
                     }
                 }
                 
             }
             // In PvA the AI's rate ignores towns and grows linearly with levelTime. The town total
             // for index 1 is overwritten here.
-            float spawnScaler = (float)levelTime;
-            energyRate[1] = GamePvA.s_GamePvA.alienInitialGoldRate+spawnScaler*GamePvA.s_GamePvA.alienGoldRateTimeFactor;
+            energyRate[1] = GamePvA.s_GamePvA.alienInitialGoldRate+levelTime*GamePvA.s_GamePvA.alienGoldRateTimeFactor;
         }
         else if (whichGame == WhichGame.Showdown || whichGame == WhichGame.WarShowdown) {
             foreach (GameUnit unit in GameUnit.mList) {
                 GameShip ship = (GameShip)unit;
                 if (ship.energyGenRate > 0 && !ship.beingCaptured && ship.mCtrl != null && ship.team > 0) {
                     if (ship.mCtrl.goldBuffed) {
-                        energyRate[ship.team-1] += (float)ship.energyGenRate*1.5f;
+                        energyRate[ship.team-1] += ship.energyGenRate*1.5f;
                     }else{
-                        energyRate[ship.team-1] += (float)ship.energyGenRate;
+                        energyRate[ship.team-1] += ship.energyGenRate;
                     }
                 }
                 
