@@ -94,10 +94,10 @@ public partial class GameScript : MonoBehaviour {
 			}
 
 			float costMultiFactor = 1;
-			// Level 2 (hero) units cost four times as much. For example, a base cost of 50 becomes
-			// 200.
+			// Level 2 (hero) units cost heroCostFactor (4) times as much. For example, a base cost
+			// of 50 becomes 200.
 			if (activeUnitLevel == 2) {
-				costMultiFactor = 4;
+				costMultiFactor = heroCostFactor;
 			}
 			// Nothing spawns below 100 energy, whatever the unit costs.
 			if (energy[0] >= 100) {
@@ -305,10 +305,8 @@ public partial class GameScript : MonoBehaviour {
 			
 			float spawnZ = findSpawnZForAI(spawn);
 			if (targetBehindFronLineAI != null) {
-				{
-					target1StrX = targetBehindFronLineAI.transform.position.x;
-					ignoreTargetRand = 0.8f;
-				}
+				target1StrX = targetBehindFronLineAI.transform.position.x;
+				ignoreTargetRand = 0.8f;
 			}
 			
 			// This is assigned last, so being blocked within 3 s overrides every earlier target
@@ -404,10 +402,8 @@ public partial class GameScript : MonoBehaviour {
 			
 			float spawnZ = findSpawnZForAIWarSD(spawn);
 			if (targetBehindFronLineAI != null) {
-				{
-					target1StrX = targetBehindFronLineAI.transform.position.x;
-					ignoreTargetRand = 0.8f;
-				}
+				target1StrX = targetBehindFronLineAI.transform.position.x;
+				ignoreTargetRand = 0.8f;
 			}
 			if (aiTarget != null && PlayerPrefs.GetInt ("newDifficulty", 3) > 2) {
 				target1StrX = aiTarget.transform.position.x;
@@ -823,9 +819,7 @@ public partial class GameScript : MonoBehaviour {
 				}
 				
 				newShip = (Transform) Instantiate(unitPrefab);
-				timeSinceSpawn2 = 0;
 				newShip.BroadcastMessage("setTeam", 2, SendMessageOptions.DontRequireReceiver);
-				timeSinceSpawn2 = 0;
 				spawnX = Mathf.Clamp(spawnX, xMin, xMax);
 				spawnZ = Mathf.Clamp(spawnZ, zMin, zMax);
 

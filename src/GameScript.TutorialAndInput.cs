@@ -571,7 +571,6 @@ public partial class GameScript : MonoBehaviour {
         // rejected taps does not extend the lockout.
         if (timeSinceTap<0.1f) return;
         if (timeSincePause < 0.1) return;
-        if (timeSincePause < 0.1) return;
         timeSinceTap = 0;
         // A tap that ends a drag only clears the drag state. Without this return, releasing after
         // a pan would also spawn a unit or issue a move order at the release point.
