@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules, branches and error paths that the jobs rest on.</summary>
+/// <summary>The rules, branches and error paths that play rests on.</summary>
 public class RuleTests
 {
     [Fact]
@@ -257,7 +257,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void Mended_TheUpgradeIconIsLitWhenEnergyExactlyCoversTheCost()
+    public void TheUpgradeIconIsLitWhenEnergyExactlyCoversTheCost()
     {
         using Play p = new Play("WarShowdown", "wsd1", "wait 0.1");
         p.Game.energy[0] = 200;
@@ -269,7 +269,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void Mended_AnUnlockHoldsOnALevelWithoutUnitButtons()
+    public void AnUnlockHoldsOnALevelWithoutUnitButtons()
     {
         using Play p = new Play("WarShowdown");
         p.Game.unitButtons = new UIButton[0];
@@ -282,7 +282,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void Mended_ASelectionBoxIsAppliedOnce()
+    public void ASelectionBoxIsAppliedOnce()
     {
         using Play p = new Play("WarShowdown", "wsd1", "wait 1", "tap 400 250", "rdrag 390 175 0 0", "rdrag 410 200 20 25", "rup");
         Assert.Single(p.Game.selectedUnits);

@@ -2,11 +2,11 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One test a job of shared/JOBS.md, played through the example host.</summary>
-public class JobTests
+/// <summary>What a player does, one test each, played through the example host.</summary>
+public class GameplayTests
 {
     [Fact]
-    public void Job01_RecruitInWarShowdown_BuysTheActiveUnitAheadOfTheBase_AndAHeroWithItsHint()
+    public void RecruitInWarShowdown_BuysTheActiveUnitAheadOfTheBase_AndAHeroWithItsHint()
     {
         using Play p = new Play("WarShowdown", "wsdrand1", "wait 2");
         float before = p.Game.energy[0];
@@ -31,7 +31,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job01_RecruitInSpaceEmpire_BuysASmallShipFor100AndABigOneFor500()
+    public void RecruitInSpaceEmpire_BuysASmallShipFor100AndABigOneFor500()
     {
         using Play p = new Play("SpaceEmpire", "se1", "wait 1", "tap 400 250");
         Assert.Equal("ShipPrefabBig1(Clone)", p.Units(1).Single().gameObject.name);
@@ -42,7 +42,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job01_PlacingInPvA_PutsTheChosenPieceOnTheFiveUnitGrid()
+    public void PlacingInPvA_PutsTheChosenPieceOnTheFiveUnitGrid()
     {
         using Play p = new Play("PvA", "pva1", "wait 1");
         float before = p.Game.energy[0];
@@ -59,7 +59,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job02_ALockedUnitIsUnlockedWithPoints_ThenItsButtonRecruitsIt()
+    public void ALockedUnitIsUnlockedWithPoints_ThenItsButtonRecruitsIt()
     {
         using Play p = new Play("WarShowdown");
         PlayerPrefs.SetInt("unlockPoints", 3);
@@ -78,7 +78,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job03_TheUnitButtonsPanelIsHiddenAndShown_ItsIconTurned()
+    public void TheUnitButtonsPanelIsHiddenAndShown_ItsIconTurned()
     {
         using Play p = new Play("WarShowdown", "wsd1", "click Game showHideUnitButtons");
         Assert.False(p.Game.unitButtonsPanel.activeSelf);
@@ -89,7 +89,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job04_UpgradingABuilding_ByItsButtonOrATap_PaysAndRaisesItsIncome()
+    public void UpgradingABuilding_ByItsButtonOrATap_PaysAndRaisesItsIncome()
     {
         using Play p = new Play("WarShowdown", "wsd1", "wait 0.5");
         GameShip home = p.Unit("Home Base");
@@ -110,7 +110,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job05_SelectedUnitsAreSentToTheGround_Ordered_AndTurnedOnAnEnemy()
+    public void SelectedUnitsAreSentToTheGround_Ordered_AndTurnedOnAnEnemy()
     {
         using Play p = new Play("WarShowdown", "wsd1", "wait 1");
         p.Game.energy[0] = 1000;
@@ -149,7 +149,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job06_DraggingPansTheCameraInsideTheLevel_AndALongDragSwallowsTheNextTap()
+    public void DraggingPansTheCameraInsideTheLevel_AndALongDragSwallowsTheNextTap()
     {
         using Play p = new Play("SpaceEmpire", "se1", "wait 0.5", "drag 400 300 30 -100");
         Assert.Equal(-5.4, Camera.main.transform.position.x, 3);
@@ -165,7 +165,7 @@ public class JobTests
     [Theory]
     [InlineData("Showdown")]
     [InlineData("WarShowdown")]
-    public void Job07_TheTutorialWalksItsEighteenSteps_AndTheBattleStarts(string game)
+    public void TheTutorialWalksItsEighteenSteps_AndTheBattleStarts(string game)
     {
         using Play p = new Play(game, "tutorial", "wait 1.1");
         Assert.StartsWith("Welcome", p.Game.hintLabelInGame.text);
@@ -200,7 +200,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job08_AHintShowsOncePerKeyAndPauses_TheConfirmDialogRunsItsYesMethod()
+    public void AHintShowsOncePerKeyAndPauses_TheConfirmDialogRunsItsYesMethod()
     {
         using Play p = new Play("WarShowdown", "wsd1", "wait 0.2");
         p.Game.showHint("someKey", "first");
@@ -230,7 +230,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job09_HelpPanel_DoneGoesBackToTheMainPageThenCloses_BattleLevelsClipTheScene()
+    public void HelpPanel_DoneGoesBackToTheMainPageThenCloses_BattleLevelsClipTheScene()
     {
         using Play p = new Play("WarShowdown", "wsd1", "click Game showHelpPanel", "click Game showHelpUnits", "click Game helpPanelDonePressed");
         Assert.True(p.Game.helpPanel.gameObject.activeSelf);
@@ -248,14 +248,14 @@ public class JobTests
     }
 
     [Fact]
-    public void Job10_PrivacyPolicyOpensItsUrl()
+    public void PrivacyPolicyOpensItsUrl()
     {
         using Play p = new Play("SpaceEmpire", "se1", "click Game showPrivacyPolicy");
         Assert.Contains("OpenURL https://example.com/privacy", p.Output);
     }
 
     [Fact]
-    public void Job11_SkirmishFrontEndIsShownAndHidden()
+    public void SkirmishFrontEndIsShownAndHidden()
     {
         using Play p = new Play("WarShowdown", "wsd1", "click Game showSkirmishModeFrontEndUi");
         Assert.True(p.Game.skirmishModeFrontEndUi.gameObject.activeSelf);
@@ -270,7 +270,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job12_LevelThemeActivatesOnlyItsParent_AndTellsEveryObject()
+    public void LevelThemeActivatesOnlyItsParent_AndTellsEveryObject()
     {
         using Play p = new Play("PvA", "pva1", "wait 0.1");
         ThemeReceiver receiver = GameObject.Find("Ground").AddComponent<ThemeReceiver>();
@@ -283,7 +283,7 @@ public class JobTests
     [InlineData("WarShowdown", "unitGuy(Clone)")]
     [InlineData("SpaceEmpire", "EnemyPrefab1(Clone)")]
     [InlineData("PvA", "bug4(Clone)")]
-    public void Job13_TheEnemyAISpendsItsEnergyOnUnits(string game, string unit)
+    public void TheEnemyAISpendsItsEnergyOnUnits(string game, string unit)
     {
         using Play p = new Play(game, "level1", "wait 0.1");
         p.Game.energy[1] = 150;
@@ -293,7 +293,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job14_EachTeamEarnsFromTheProducersItOwns()
+    public void EachTeamEarnsFromTheProducersItOwns()
     {
         using Play p = new Play("WarShowdown", "wsd1", "wait 1");
         Assert.InRange(p.Game.energy[0], 204.9f, 205.1f);
@@ -303,7 +303,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job15_PvATownsAreLaidOut_AndATapOnAnAlienFiresTheGodShot()
+    public void PvATownsAreLaidOut_AndATapOnAnAlienFiresTheGodShot()
     {
         using Play p = new Play("PvA", "pva1", "wait 0.2");
         Assert.Equal(Enumerable.Range(-4, 9).Select(i => new Vector3(i * 5, 0, 0)), p.Units(1, "building").Select(t => t.transform.position));
@@ -317,7 +317,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job16_SoundFallsOffPast20UnitsFromTheCamera_SilentAt120()
+    public void SoundFallsOffPast20UnitsFromTheCamera_SilentAt120()
     {
         using Play p = new Play("Showdown", "wsd1", "wait 0.1");
         AudioClip clip = new AudioClip { name = "boom" };
@@ -330,7 +330,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job17_TwentyOneAlternatingEdgeTapsInTheSettingsPanelToggleDebugMode_AndReload()
+    public void TwentyOneAlternatingEdgeTapsInTheSettingsPanelToggleDebugMode_AndReload()
     {
         using Play p = new Play("WarShowdown", "wsd1", "wait 0.2", "click Game inSettingsPanel true");
         GameScript before = p.Game;
@@ -344,7 +344,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job18_ANotificationClearsItself()
+    public void ANotificationClearsItself()
     {
         using Play p = new Play("WarShowdown", "wsd1", "wait 0.1");
         p.Game.showNotification("hello");
@@ -355,7 +355,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job19_EachBuildingHasAHealthLabelUnderTheUIPanel_RemovedWithIt()
+    public void EachBuildingHasAHealthLabelUnderTheUIPanel_RemovedWithIt()
     {
         using Play p = new Play("WarShowdown", "wsd1", "wait 0.1");
         GameShip[] buildings = GameUnit.mList.Cast<GameShip>().ToArray();
