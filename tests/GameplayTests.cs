@@ -45,14 +45,13 @@ public class GameplayTests
     public void PlacingInPvA_PutsTheChosenPieceOnTheFiveUnitGrid()
     {
         using Play p = new Play("PvA", "pva1", "wait 1");
-        float before = p.Game.energy[0];
         p.Run("tap 412 400");
         GameShip pirate = p.Units(1).Single();
         Assert.Equal(new Vector3(0, -4, 30), pirate.transform.position);
         Assert.False(pirate.mCtrl.canMove);
         Assert.Equal(Cannon.CannonTypeAiming.veryNarrowCannonball, pirate.mCtrl.cannonTypeAiming);
         p.Run("click Button_rock OnClick", "wait 0.3");
-        before = p.Game.energy[0];
+        float before = p.Game.energy[0];
         p.Run("tap 472 430");
         Assert.Equal(new Vector3(5, 0, 35), p.Unit("rock(Clone)").transform.position);
         Assert.InRange(p.Game.energy[0], before - 40, before - 38);
